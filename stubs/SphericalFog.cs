@@ -1,0 +1,2 @@
+// Stand-in for the spherical fog rendering effect: a bare MonoBehaviour.
+public class SphericalFog : UnityEngine.MonoBehaviour { }
