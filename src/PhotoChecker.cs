@@ -176,7 +176,7 @@ public class PhotoChecker : MonoBehaviour
                 currentCrystallizationTime -= Time.deltaTime;
                 foreach (var item in sources)
                 {
-                    item.volume = 1- degree;
+                    item.volume = degree;
                 }
                 yield return null;
             }
