@@ -76,9 +76,8 @@ public class MonoBehaviour : Behaviour
     public void StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Engine.Call(this, methodName));
     public void StartCoroutine(IEnumerator routine)
     {
-        var r = new Engine.Routine { owner = this };
-        r.stack.Push(routine);
-        if (r.Step()) Engine.routines.Add(r);
+        var steps = Engine.Steps(routine);
+        if (steps.MoveNext()) Engine.routines.Add((this, steps));
     }
 }
 
@@ -93,28 +92,21 @@ public static class Engine
 {
     public static Action<int> buildScene;
     internal static readonly List<GameObject> objects = new();
-    internal static readonly List<Routine> routines = new();
+    internal static readonly List<(MonoBehaviour owner, IEnumerator steps)> routines = new();
     static readonly HashSet<MonoBehaviour> started = new();
     internal static int? sceneToLoad;
 
-    internal class Routine
+    // Unrolls a routine, the routines it yields and its waits into one step a frame.
+    internal static IEnumerator Steps(IEnumerator routine)
     {
-        public MonoBehaviour owner;
-        public readonly Stack<IEnumerator> stack = new();
-        public float until;
-
-        // Runs to the next yield; false once the routine has ended.
-        public bool Step()
+        while (routine.MoveNext())
         {
-            while (stack.Count > 0)
-            {
-                var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
-                if (top.Current is IEnumerator inner) { stack.Push(inner); continue; }
-                if (top.Current is WaitForSeconds wait) until = Time.time + wait.seconds;
-                return true;
-            }
-            return false;
+            if (routine.Current is IEnumerator inner)
+                for (var steps = Steps(inner); steps.MoveNext();) yield return null;
+            else if (routine.Current is WaitForSeconds wait)
+                for (float until = Time.time + wait.seconds; Time.time < until;) yield return null;
+            else
+                yield return null;
         }
     }
 
@@ -140,9 +132,8 @@ public static class Engine
         var behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
         foreach (var b in behaviours.Where(started.Add).ToList()) Call(b, "Start");
         foreach (var b in behaviours.Where(b => b && b.enabled)) Call(b, "Update");
-        routines.RemoveAll(r => !r.owner);
         foreach (var r in routines.ToList())
-            if (Time.time >= r.until && !r.Step()) routines.Remove(r);
+            if (!r.owner || !r.steps.MoveNext()) routines.Remove(r);
         Input.pressed.Clear();
         if (sceneToLoad is int index) { sceneToLoad = null; Load(index); }
     }
@@ -206,7 +197,7 @@ public struct Vector3
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3 { v = a.v + b.v };
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3 { v = a.v - b.v };
     public static Vector3 operator *(Vector3 a, float f) => new Vector3 { v = a.v * f };
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new Vector3 { v = N.Vector3.Lerp(a.v, b.v, Math.Clamp(t, 0, 1)) };
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new Vector3 { v = N.Vector3.Lerp(a.v, b.v, t) };
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
@@ -218,7 +209,7 @@ public struct Quaternion
     public static Quaternion Euler(float x, float y, float z) =>
         new Quaternion { q = N.Quaternion.CreateFromYawPitchRoll(y * MathF.PI / 180, x * MathF.PI / 180, z * MathF.PI / 180) };
     public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => new Quaternion { q = N.Quaternion.Lerp(a.q, b.q, Math.Clamp(t, 0, 1)) };
+    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => new Quaternion { q = N.Quaternion.Lerp(a.q, b.q, t) };
     public static float Angle(Quaternion a, Quaternion b) =>
         MathF.Acos(Math.Min(Math.Abs(N.Quaternion.Dot(a.q, b.q)), 1)) * 360 / MathF.PI;
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
