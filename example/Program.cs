@@ -30,8 +30,7 @@ public static class Level
     static T Set<T>(T target, params object[] fields)
     {
         for (int k = 0; k < fields.Length; k += 2)
-            typeof(T).GetField((string)fields[k], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .SetValue(target, fields[k + 1]);
+            typeof(T).GetField((string)fields[k], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, fields[k + 1]);
         return target;
     }
 
@@ -97,7 +96,7 @@ public static class Level
         new GameObject("Restarter").AddComponent<Restarter>();
         floater = Set(Place("Float", 0, 1, 3).gameObject.AddComponent<Float>(), "amplitude", 0.5f, "frequency", 2f).transform;
         spinner = Set(Place("Spin", 2, 0, 3).gameObject.AddComponent<Spin>(), "rotateVec", new Vector3(0, 90, 0)).transform;
-        pulser = Set(Place("Pulse", -2, 0, 3).gameObject.AddComponent<Pulse>(), "pulseTime", 1f,
+        pulser = Set(Place("Pulse", -2, 0, 3).gameObject.AddComponent<Pulse>(), "pulseTime", 0.75f,
             "pulseCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.5f), new Keyframe(1, 0))).transform;
         turner = Set(Place("TurnTowards", 0, 0, 10).gameObject.AddComponent<TurnTowardsObject>(), "target", player).transform;
     }
