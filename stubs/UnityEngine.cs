@@ -192,12 +192,12 @@ public struct Vector3
     public float y => v.Y;
     public float z => v.Z;
     public float sqrMagnitude => v.LengthSquared();
-    public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 forward => new Vector3(0, 0, 1);
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3 { v = a.v + b.v };
-    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3 { v = a.v - b.v };
-    public static Vector3 operator *(Vector3 a, float f) => new Vector3 { v = a.v * f };
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new Vector3 { v = N.Vector3.Lerp(a.v, b.v, t) };
+    public static Vector3 up => new(0, 1, 0);
+    public static Vector3 forward => new(0, 0, 1);
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new() { v = a.v + b.v };
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new() { v = a.v - b.v };
+    public static Vector3 operator *(Vector3 a, float f) => new() { v = a.v * f };
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new() { v = N.Vector3.Lerp(a.v, b.v, t) };
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
@@ -205,11 +205,11 @@ public struct Vector3
 public struct Quaternion
 {
     internal N.Quaternion q;
-    public static Quaternion identity => new Quaternion { q = N.Quaternion.Identity };
+    public static Quaternion identity => new() { q = N.Quaternion.Identity };
     public static Quaternion Euler(float x, float y, float z) =>
-        new Quaternion { q = N.Quaternion.CreateFromYawPitchRoll(y * MathF.PI / 180, x * MathF.PI / 180, z * MathF.PI / 180) };
+        new() { q = N.Quaternion.CreateFromYawPitchRoll(y * MathF.PI / 180, x * MathF.PI / 180, z * MathF.PI / 180) };
     public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => new Quaternion { q = N.Quaternion.Lerp(a.q, b.q, t) };
+    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => new() { q = N.Quaternion.Lerp(a.q, b.q, t) };
     public static float Angle(Quaternion a, Quaternion b) =>
         MathF.Acos(Math.Min(Math.Abs(N.Quaternion.Dot(a.q, b.q)), 1)) * 360 / MathF.PI;
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
@@ -219,10 +219,10 @@ public struct Quaternion
         var x = N.Vector3.Normalize(N.Vector3.Cross(up.v, z));
         var y = N.Vector3.Cross(z, x);
         var m = new N.Matrix4x4(x.X, x.Y, x.Z, 0, y.X, y.Y, y.Z, 0, z.X, z.Y, z.Z, 0, 0, 0, 0, 1);
-        return new Quaternion { q = N.Quaternion.CreateFromRotationMatrix(m) };
+        return new() { q = N.Quaternion.CreateFromRotationMatrix(m) };
     }
-    public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion { q = a.q * b.q };
-    public static Vector3 operator *(Quaternion a, Vector3 v) => new Vector3 { v = N.Vector3.Transform(v.v, a.q) };
+    public static Quaternion operator *(Quaternion a, Quaternion b) => new() { q = a.q * b.q };
+    public static Vector3 operator *(Quaternion a, Vector3 v) => new() { v = N.Vector3.Transform(v.v, a.q) };
 }
 
 public struct Color
