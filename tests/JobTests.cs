@@ -1,4 +1,5 @@
 using System;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using static Level;
@@ -151,34 +152,30 @@ public class JobTests
         Assert.False(controlsText.enabled || controlsHint.enabled);
     }
 
-    [Fact]
-    public void Quit_SecondPressWithinResetTimeQuitsAndThePromptLapsesAfterIt()
+    // A press after the prompt lapsed only shows it again; a second within resetTime acts.
+    static void ConfirmAfterLapse(string button, TextMeshProUGUI prompt, Func<int> acted)
     {
-        int before = quits;
-        Frame("Quit");
+        int before = acted();
+        Frame(button);
         Frame();
-        Assert.True(quitText.enabled);
+        Assert.True(prompt.enabled);
         Wait(2);
-        Frame("Quit");
-        Assert.False(quitText.enabled || quits > before);
-        Frame("Quit");
-        Assert.Equal(before + 1, quits);
+        Frame(button);
+        Assert.False(prompt.enabled || acted() > before);
+        Frame(button);
+        Frame();
+        Assert.Equal(before + 1, acted());
     }
+
+    [Fact]
+    public void Quit_SecondPressWithinResetTimeQuitsAndThePromptLapsesAfterIt() => ConfirmAfterLapse("Quit", quitText, () => quits);
 
     [Fact]
     public void Restart_SecondPressWithinResetTimeReloadsAndThePromptLapsesAfterIt()
     {
         Match(0);
-        int before = loads;
-        Frame("Restart");
-        Frame();
-        Assert.True(restartText.enabled);
-        Wait(2);
-        Frame("Restart");
-        Assert.False(restartText.enabled || loads > before);
-        Frame("Restart");
-        Frame();
-        Assert.True(loads == before + 1 && PhotoPose() == 1);
+        ConfirmAfterLapse("Restart", restartText, () => loads);
+        Assert.Equal(1, PhotoPose());
     }
 
     [Theory]
