@@ -30,6 +30,6 @@ public class Pulse : MonoBehaviour
             pulseTimeCurrent -= pulseTime;
 
         // A curve value of 0.5 turns scale (1,2,1) into (1.5,2.5,1.5).
-        transform.localScale = initialScale + (new Vector3(1, 1, 1) * pulseCurve.Evaluate(pulseTimeCurrent / pulseTime));
+        transform.localScale = initialScale + (Vector3.one * pulseCurve.Evaluate(pulseTimeCurrent / pulseTime));
     }
 }

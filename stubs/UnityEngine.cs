@@ -193,6 +193,7 @@ public struct Vector3
     public float z => v.Z;
     public float sqrMagnitude => v.LengthSquared();
     public static Vector3 up => new(0, 1, 0);
+    public static Vector3 one => new(1, 1, 1);
     public static Vector3 forward => new(0, 0, 1);
     public static Vector3 operator +(Vector3 a, Vector3 b) => new() { v = a.v + b.v };
     public static Vector3 operator -(Vector3 a, Vector3 b) => new() { v = a.v - b.v };
