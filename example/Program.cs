@@ -1,4 +1,4 @@
-// The start: a console host doing the engine's part. It builds the level in code, as the scene file
+// A console host doing the engine's part. It builds the level in code, as the scene file
 // would, then plays it from typed input, one line a frame of 0.1 s, and prints the state after each.
 using System;
 using System.Globalization;
