@@ -59,7 +59,7 @@ public class Transform : Component
     public Quaternion rotation { get; set; } = Quaternion.identity;
     public Vector3 localPosition { get => position; set => position = value; }
     public Quaternion localRotation { get => rotation; set => rotation = value; }
-    public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
+    public Vector3 localScale { get; set; } = Vector3.one;
     public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
     public void Rotate(Vector3 eulers) => rotation = rotation * Quaternion.Euler(eulers);
     public void SetParent(Transform parent) => parent.children.Add(this);
